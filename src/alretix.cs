@@ -1349,7 +1349,7 @@ public class alretix : System.Windows.Forms.Form
 	//棋譜ファイル読み込み
 	protected void igoread(string igofnm){
 		String igod,igoc;
-		Encoding enc=Encoding.Default;
+		Encoding enc=Encoding.GetEncoding("Shift_JIS");
 		int cnt,rlen;
 		string[] optn;
 		Regex regi=new Regex("^[a-hj-u0-9\\(\\)]+$");

@@ -1642,10 +1642,10 @@ public class alretix : System.Windows.Forms.Form
 				if(reg5.IsMatch(optnf[0])){
 					k00=optnf[0];
 				}
-			}
-			else
-			{
-				k00="";
+				else
+				{
+					k00="";
+				}
 			}
 		}
 		k00s[idx]=k00;

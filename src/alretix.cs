@@ -70,6 +70,9 @@ public class alretix : System.Windows.Forms.Form
 	//棋譜記号
 	protected string[] k00s;
 
+	//各局面の棋譜記号
+	protected string[] bk00s;
+
 	//開始手数
 	protected int[] fms;
 
@@ -958,6 +961,7 @@ public class alretix : System.Windows.Forms.Form
 
 		//全棋譜記号配列
 		k00s=new string[1000];
+		bk00s=new string[6];
 
 		//棋譜番号
 		kfidxs=new int[6];
@@ -1453,6 +1457,7 @@ public class alretix : System.Windows.Forms.Form
 
 			//棋譜インデックス格納、約束手取得
 			kfidxs[mb.Xidx-1]=kflist.SelectedIndex ;
+			bk00s[mb.Xidx-1]=k00s[kflist.SelectedIndex];
 
 			//座標表示保存
 			nvcs[mb.Xidx-1]=navicd;
@@ -1757,7 +1762,7 @@ public class alretix : System.Windows.Forms.Form
 				if(kfidxs[i]!=-1){
 					// Each saved line is "key|start move|title,record", written in Shift_JIS. Only
 					// boards that received a copy are written.
-					strData = enc.GetBytes(k00s[kfidxs[i]]+"|"+fms[i]+"|"+txs[i].Text+","+nkfs[i]+"\r\n");
+					strData = enc.GetBytes(bk00s[i]+"|"+fms[i]+"|"+txs[i].Text+","+nkfs[i]+"\r\n");
 					fileStream.Write(strData, 0, strData.Length);
 				}
 			}

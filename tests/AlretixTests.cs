@@ -168,16 +168,23 @@ namespace print
 			txs[0].Text = "定石の研究";
 			Copy(2, 2);
 			string fnm = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".txt");
-			((SaveFileDialog)Own("sfd")).FileName = fnm;
-			Accept();
-			((MenuItem)Own("menuItem2")).PerformClick();
-			Assert.Equal("|5|定石の研究,q16d4q3pd16uc3ur4\r\nJ03|5|,r16r4c4c16(c16)d17uc17\r\n",
-				sjis.GetString(File.ReadAllBytes(fnm)));
+			Assert.Equal("|5|定石の研究,q16d4q3pd16uc3ur4\r\nJ03|5|,r16r4c4c16(c16)d17uc17\r\n", Save(fnm));
 
 			igoread(fnm);
 			Assert.Equal(new object[] { "|5|定石の研究", "J03|5|" }, kflist.Items.Cast<object>());
 			Copy(0, 3);
 			Assert.Equal("定石の研究", txs[2].Text);
+			// boards copied from the file opened before keep their own keys
+			Assert.Equal("|5|定石の研究,q16d4q3pd16uc3ur4\r\nJ03|5|,r16r4c4c16(c16)d17uc17\r\n|5|定石の研究,q16d4q3pd16uc3ur4\r\n",
+				Save(fnm + ".txt"));
+		}
+
+		string Save(string fnm)
+		{
+			((SaveFileDialog)Own("sfd")).FileName = fnm;
+			Accept();
+			((MenuItem)Own("menuItem2")).PerformClick();
+			return sjis.GetString(File.ReadAllBytes(fnm));
 		}
 
 		[Fact]

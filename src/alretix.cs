@@ -665,6 +665,7 @@ public class alretix : System.Windows.Forms.Form
 				//黒からスタート
 				bw="b";
 				tmpbw="b";
+				kk=false;
 				//棋譜解析ループ
 				for(i=0;i<kf.Length&&(bnum==0||undocnt<32)&&tmpucnt<=maxucnt;i++){
 					samcol=kf.Substring(i,1);
@@ -1568,6 +1569,8 @@ public class alretix : System.Windows.Forms.Form
 				}
 			}
 		}
+		f.Dispose();
+		f2.Dispose();
 	}
 
 	//印刷ボタンプッシュ
@@ -1774,21 +1777,21 @@ public class alretix : System.Windows.Forms.Form
 	{
 		if(maruc.Checked){
 			maru=true;
+			telist.Items.Clear();
 			if(kflist.SelectedIndex>-1){
 				kf=kfs[kflist.SelectedIndex];
 				// Board 7 draws on the main board like board 0.
 				upBan(7);
 			}
-			telist.Items.Clear();
 		}
 		else
 		{
 			maru=false;
+			telist.Items.Clear();
 			if(kflist.SelectedIndex>-1){
 				kf=kfs[kflist.SelectedIndex];
 				upBan(0);
 			}
-			telist.Items.Clear();
 		}
 	}
 

@@ -629,8 +629,8 @@ public class alretix : System.Windows.Forms.Form
 	}
 	//局面画像更新
 	protected void upBan(int bnum){
-		int i,j,k,l,m,n,col,row,btcnt,tmpucnt,undocnt,maxucnt,tmpcol,tmprow;
-		String tmpbw,samcol,samrow;
+		int i,j,col,row,btcnt,tmpucnt,undocnt,maxucnt,tmpcol,tmprow;
+		String tmpbw;
 		Boolean ufl=false;
 		Regex regnumf=new Regex("^1[0-9]$");
 		Regex regnumf2=new Regex("^[1-9]$");
@@ -668,7 +668,6 @@ public class alretix : System.Windows.Forms.Form
 				kk=false;
 				//棋譜解析ループ
 				for(i=0;i<kf.Length&&(bnum==0||undocnt<32)&&tmpucnt<=maxucnt;i++){
-					samcol=kf.Substring(i,1);
 					//定義に対応する棋譜かどうか（字）
 					col=retu.IndexOf(kf.Substring(i,1));
 					//定義に対応する棋譜かどうか（数文字）
@@ -812,11 +811,6 @@ public class alretix : System.Windows.Forms.Form
 										//手数は数える
 										tmpucnt++;
 									}
-									i=i+0;
-								}
-								else
-								{
-									i=i+0;
 								}
 							}
 						}
@@ -830,7 +824,6 @@ public class alretix : System.Windows.Forms.Form
 								nkfs[bnum-1]=nkfs[bnum-1]+"(";
 							}
 							kk=true;
-							i=i+0;
 						}
 						else
 						{
@@ -841,7 +834,6 @@ public class alretix : System.Windows.Forms.Form
 									nkfs[bnum-1]=nkfs[bnum-1]+")";
 								}
 								kk=false;
-								i=i+0;
 							}
 							else
 							{
@@ -852,11 +844,6 @@ public class alretix : System.Windows.Forms.Form
 									{
 										ufl=true;
 									}
-									i=i+0;
-								}
-								else
-								{
-									i=i+0;
 								}
 							}
 						}	
@@ -904,7 +891,7 @@ public class alretix : System.Windows.Forms.Form
 		fmld();
 	}
 	protected void fmld(){
-		int i,j,l;
+		int i,j;
 		string fm2;
 
 		String[] strQuote;
@@ -1355,7 +1342,7 @@ public class alretix : System.Windows.Forms.Form
 	protected void igoread(string igofnm){
 		String igod,igoc;
 		Encoding enc=Encoding.GetEncoding("Shift_JIS");
-		int cnt,rlen;
+		int cnt;
 		string[] optn;
 		Regex regi=new Regex("^[a-hj-u0-9\\(\\)]+$");
 		//リストボックスに読み込んだ棋譜ファイルを表示
@@ -1391,7 +1378,7 @@ public class alretix : System.Windows.Forms.Form
 
 	//盤面のコピー
 	protected void copy_ban(object sender, System.EventArgs e){
-		int i,j,k,l,m,st_ucnt;
+		int i,j,k,st_ucnt;
 		string col,row;
 		MyButton mb=(MyButton)sender;
 		st_ucnt=0;
@@ -1475,7 +1462,7 @@ public class alretix : System.Windows.Forms.Form
 
 	//印刷データ送信
 	protected void pdoc2_PrintPage(object sender, System.Drawing.Printing.PrintPageEventArgs e){
-		int i,j,m,n,blockcnt,apy;
+		int i,j,n,blockcnt;
 		String col,row;
 		int pgap=100,wd,tri=0;
 		int ahv=70;
@@ -1662,7 +1649,6 @@ public class alretix : System.Windows.Forms.Form
 	public virtual string setid2(string key,string kf,int bid){
 		Regex reg5=new Regex("^[a-zA-Z0-9\\-_]+$");
 		string [] optnf;
-		String kfs,kn,nn,km,knm;
 		string s5 =key;
 		char[] spChar={'|'};
 		optnf= s5.Split(spChar);  
@@ -1683,7 +1669,7 @@ public class alretix : System.Windows.Forms.Form
 	//座標系更新
 	protected void nv_up(object sender, System.EventArgs e)
 	{
-		int i,j;
+		int i;
 		MyButton tnvs=(MyButton)sender;
 
 		navicd=tnvs.Yidx;

@@ -6,10 +6,8 @@ using System.Net;
 using System.IO;
 using System.Reflection;
 using System.Text;
-using System.Runtime.InteropServices;
 
 using System.Text.RegularExpressions;
-using print;
 
 namespace print{
 /// <summary>
@@ -468,10 +466,7 @@ public class alretix : System.Windows.Forms.Form
 
 	//別色番号ファイル名取得
 	protected string getMfnm(int num,string bw){
-		string mrtn;
-		mrtn=igohome+"/mimg/"+bw+num+".gif";
-
-		return mrtn;
+		return igohome+"/mimg/"+bw+num+".gif";
 	}
 
 	//ファイル名取得
@@ -1277,9 +1272,7 @@ public class alretix : System.Windows.Forms.Form
 		}
 
 		//タイトルひょうじ
-		String prd;
-		prd=Application .ProductName;
-		this.Text=prd;
+		this.Text=Application.ProductName;
 
 	}
 
@@ -1340,7 +1333,7 @@ public class alretix : System.Windows.Forms.Form
 	}
 	//棋譜ファイル読み込み
 	protected void igoread(string igofnm){
-		String igod,igoc;
+		String igoc;
 		Encoding enc=Encoding.GetEncoding("Shift_JIS");
 		int cnt;
 		string[] optn;
@@ -1354,9 +1347,8 @@ public class alretix : System.Windows.Forms.Form
 		cnt = 0;
 		while (igoc!=null&&cnt<1000) {
 			//リストに表示する
-			igod=igoc;
 			char[] spChar={','};
-			optn= igod.Split(spChar);
+			optn= igoc.Split(spChar);
 			//2分割されて、棋譜になってるもののみ
 			if(optn.Length==2&&optn[0].Length<=1000&&regi.IsMatch(optn[1])){
 				kflist.Items.Add(optn[0]);
@@ -1454,9 +1446,8 @@ public class alretix : System.Windows.Forms.Form
 			lbls[1][mb.Xidx-1].Text=nvct[navicd];
 			lbls[2][mb.Xidx-1].Text=nvcl[navicd];
 
-			string tmpl=kflist.Text;
 			//棋譜名セット
-			txs[mb.Xidx-1].Text=setid2(tmpl,kf,mb.Xidx-1);
+			txs[mb.Xidx-1].Text=setid2(kflist.Text,kf,mb.Xidx-1);
 		}
 	}
 
@@ -1621,9 +1612,8 @@ public class alretix : System.Windows.Forms.Form
 	public virtual void setkeydata(String key,int idx){
 		Regex reg5=new Regex("^[a-zA-Z0-9\\-_]+$");
 		string [] optnf;
-		string s5 =key;
 		char[] spChar={'|'};
-		optnf= s5.Split(spChar); 
+		optnf= key.Split(spChar); 
 
 		if(optnf.Length>1){
 			//printでは組合せは使わない
@@ -1649,9 +1639,8 @@ public class alretix : System.Windows.Forms.Form
 	public virtual string setid2(string key,string kf,int bid){
 		Regex reg5=new Regex("^[a-zA-Z0-9\\-_]+$");
 		string [] optnf;
-		string s5 =key;
 		char[] spChar={'|'};
-		optnf= s5.Split(spChar);  
+		optnf= key.Split(spChar);  
 		//printでは組合せ使わない
 		if(optnf.Length>1) return optnf[optnf.Length-1];
 		else

@@ -15,7 +15,7 @@ namespace print{
 /// </summary>
 public class alretix : System.Windows.Forms.Form
 {
-	protected Button button1;
+	protected Button brwbtn;
 	protected ListBox kflist;
 	//自編局面
 	protected MyPbox[][] pbs;
@@ -141,7 +141,7 @@ public class alretix : System.Windows.Forms.Form
 	protected Label label5;
 	protected Button utrkbtn;
 	private System.Windows.Forms.SaveFileDialog sfd;
-	private System.Windows.Forms.MenuItem menuItem2;
+	private System.Windows.Forms.MenuItem fsave;
 	private System.Windows.Forms.Label label6;
 	protected bool imger;
 	private System.Windows.Forms.CheckBox maruc;
@@ -190,12 +190,12 @@ public class alretix : System.Windows.Forms.Form
 	/// </summary>
 	public virtual void InitializeComponent()
 	{
-		this.button1 = new System.Windows.Forms.Button();
+		this.brwbtn = new System.Windows.Forms.Button();
 		this.kflist = new System.Windows.Forms.ListBox();
 		this.menu = new System.Windows.Forms.MainMenu();
 		this.menuItem1 = new System.Windows.Forms.MenuItem();
 		this.fopen = new System.Windows.Forms.MenuItem();
-		this.menuItem2 = new System.Windows.Forms.MenuItem();
+		this.fsave = new System.Windows.Forms.MenuItem();
 		this.ofd = new System.Windows.Forms.OpenFileDialog();
 		this.telist = new System.Windows.Forms.ListBox();
 		this.pdlg = new System.Windows.Forms.PrintDialog();
@@ -218,14 +218,14 @@ public class alretix : System.Windows.Forms.Form
 		this.maruc = new System.Windows.Forms.CheckBox();
 		this.SuspendLayout();
 		// 
-		// button1
+		// brwbtn
 		// 
-		this.button1.Location = new System.Drawing.Point(448, 344);
-		this.button1.Name = "button1";
-		this.button1.Size = new System.Drawing.Size(64, 32);
-		this.button1.TabIndex = 0;
-		this.button1.Text = "ブラウザで表示";
-		this.button1.Click += new System.EventHandler(this.button1_Click);
+		this.brwbtn.Location = new System.Drawing.Point(448, 344);
+		this.brwbtn.Name = "brwbtn";
+		this.brwbtn.Size = new System.Drawing.Size(64, 32);
+		this.brwbtn.TabIndex = 0;
+		this.brwbtn.Text = "ブラウザで表示";
+		this.brwbtn.Click += new System.EventHandler(this.brwbtn_Click);
 		// 
 		// kflist
 		// 
@@ -246,20 +246,20 @@ public class alretix : System.Windows.Forms.Form
 		this.menuItem1.Index = 0;
 		this.menuItem1.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
                                                                                         this.fopen,
-                                                                                        this.menuItem2});
+                                                                                        this.fsave});
 		this.menuItem1.Text = "ファイル";
 		// 
 		// fopen
 		// 
 		this.fopen.Index = 0;
 		this.fopen.Text = "開く";
-		this.fopen.Click += new System.EventHandler(this.menuItem2_Click);
+		this.fopen.Click += new System.EventHandler(this.fopen_Click);
 		// 
-		// menuItem2
+		// fsave
 		// 
-		this.menuItem2.Index = 1;
-		this.menuItem2.Text = "保存";
-		this.menuItem2.Click += new System.EventHandler(this.menuItem2_Click_1);
+		this.fsave.Index = 1;
+		this.fsave.Text = "保存";
+		this.fsave.Click += new System.EventHandler(this.fsave_Click);
 		// 
 		// telist
 		// 
@@ -427,7 +427,7 @@ public class alretix : System.Windows.Forms.Form
 		this.Controls.Add(this.res);
 		this.Controls.Add(this.telist);
 		this.Controls.Add(this.kflist);
-		this.Controls.Add(this.button1);
+		this.Controls.Add(this.brwbtn);
 		this.Menu = this.menu;
 		this.Name = "alretix";
 		this.inicom();
@@ -1277,7 +1277,7 @@ public class alretix : System.Windows.Forms.Form
 	}
 
 	//入力局面ブラウザ表示 
-	protected void button1_Click(object sender, System.EventArgs e)
+	protected void brwbtn_Click(object sender, System.EventArgs e)
 	{
 		if(getLc()){
 			System.Diagnostics.Process.Start("http://localhost/kentou/?kf="+kf);
@@ -1298,7 +1298,7 @@ public class alretix : System.Windows.Forms.Form
 	}
 
 	//棋譜を開く
-	protected void menuItem2_Click(object sender, System.EventArgs e)
+	protected void fopen_Click(object sender, System.EventArgs e)
 	{
 		//棋譜を開くダイアログを表示する
 		this.ofd.Filter = "テキスト(*.txt)|*.txt";
@@ -1720,7 +1720,7 @@ public class alretix : System.Windows.Forms.Form
 		}
 	}
 
-	private void menuItem2_Click_1(object sender, System.EventArgs e)
+	private void fsave_Click(object sender, System.EventArgs e)
 	{
 		int i;
 		byte[] strData;

@@ -183,7 +183,7 @@ namespace print
 		{
 			((SaveFileDialog)Own("sfd")).FileName = fnm;
 			Accept();
-			((MenuItem)Own("menuItem2")).PerformClick();
+			((MenuItem)Own("fsave")).PerformClick();
 			return sjis.GetString(File.ReadAllBytes(fnm));
 		}
 

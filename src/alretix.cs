@@ -1371,7 +1371,7 @@ public class alretix : System.Windows.Forms.Form
 	//盤面のコピー
 	protected void copy_ban(object sender, System.EventArgs e){
 		int i,j,k,st_ucnt;
-		string col,row;
+		string mvbw,sambw;
 		MyButton mb=(MyButton)sender;
 		st_ucnt=0;
 		if(kflist.SelectedIndex>-1){
@@ -1401,27 +1401,27 @@ public class alretix : System.Windows.Forms.Form
 					// The colour of follow-up move k comes from the parity of fms+k. Slot 0 is the
 					// last stone, which is the opposite colour, hence the swap just below.
 					if((fms[mb.Xidx-1]+k)%2==0){
-						col="w";
+						mvbw="w";
 					}
 					else
 					{
-						col="b";
+						mvbw="b";
 					}
 					if(k==0){
 						if((fms[mb.Xidx-1]+k)%2==0){
-							col="b";
+							mvbw="b";
 						}
 						else
 						{
-							col="w";
+							mvbw="w";
 						}
 					}
 					if((fms[mb.Xidx-1]+sams[mb.Xidx-1][k])%2==0){
-						row="w";
+						sambw="w";
 					}
 					else
 					{
-						row="b";
+						sambw="b";
 					}
 
 					// Each listed follow-up move fills one row of the side table: row coordinate,
@@ -1429,8 +1429,8 @@ public class alretix : System.Windows.Forms.Form
 					// covered it. At most 19 rows fit.
 					upbs[0][i].Image=getLnimg(navicd,rows[mb.Xidx-1][k]);
 					upbs[1][i].Image=getUnimg(navicd,cols[mb.Xidx-1][k]);
-					upbs[2][i].Image=getNmimg(col,k);
-					upbs[3][i].Image=getNmimg(row,sams[mb.Xidx-1][k]);
+					upbs[2][i].Image=getNmimg(mvbw,k);
+					upbs[3][i].Image=getNmimg(sambw,sams[mb.Xidx-1][k]);
 					i++;
 				}
 			}
@@ -1454,7 +1454,7 @@ public class alretix : System.Windows.Forms.Form
 	//印刷データ送信
 	protected void pdoc2_PrintPage(object sender, System.Drawing.Printing.PrintPageEventArgs e){
 		int i,j,n,blockcnt;
-		String col,row;
+		String mvbw,sambw;
 		int pgap=100,wd,tri=0;
 		int ahv=70;
 		n=1;
@@ -1488,13 +1488,13 @@ public class alretix : System.Windows.Forms.Form
 						//現在局面色
 						if(sams[i+j*3][0]>-1){
 							if((fms[i+j*3]+sams[i+j*3][0])%2==0){
-								row="w";
+								sambw="w";
 							}
 							else
 							{
-								row="b";
+								sambw="b";
 							}
-							e.Graphics.DrawImage(getNmimg(row,sams[i+j*3][0]),pgap+j*340+240,ahv+228+((i)*340)-240);
+							e.Graphics.DrawImage(getNmimg(sambw,sams[i+j*3][0]),pgap+j*340+240,ahv+228+((i)*340)-240);
 						}
 					}
 					//座標表示
@@ -1511,18 +1511,18 @@ public class alretix : System.Windows.Forms.Form
 						//色画像の取得（赤if下段表示の方）
 						if(sams[i+j*3][blockcnt]>-1){
 							if((fms[i+j*3]+blockcnt)%2==0){
-								col="w";
+								mvbw="w";
 							}
 							else
 							{
-								col="b";
+								mvbw="b";
 							}
 							if((fms[i+j*3]+sams[i+j*3][blockcnt])%2==0){
-								row="w";
+								sambw="w";
 							}
 							else
 							{
-								row="b";
+								sambw="b";
 							}
 							//座標判定
 							if(nvcs[i+j*3]>0){
@@ -1531,9 +1531,9 @@ public class alretix : System.Windows.Forms.Form
 							}
 
 							//次
-							e.Graphics.DrawImage(getNmimg(col,blockcnt),pgap+j*340+264,ahv+228+((i)*340)-226+12*wd);
+							e.Graphics.DrawImage(getNmimg(mvbw,blockcnt),pgap+j*340+264,ahv+228+((i)*340)-226+12*wd);
 							//原局面
-							e.Graphics.DrawImage(getNmimg(row,sams[i+j*3][blockcnt]),pgap+j*340+276,ahv+228+((i)*340)-226+12*wd);
+							e.Graphics.DrawImage(getNmimg(sambw,sams[i+j*3][blockcnt]),pgap+j*340+276,ahv+228+((i)*340)-226+12*wd);
 							//一個カウントUP
 							wd++;
 						}
